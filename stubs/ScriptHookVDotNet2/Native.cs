@@ -32,7 +32,7 @@ namespace GTA.Native
                     result = scenes[(int)arguments[0]].Phase;
                     break;
                 case Hash.SET_SYNCHRONIZED_SCENE_RATE:
-                    scenes[(int)arguments[0]].Rate = (float)arguments[1];
+                    scenes[(int)arguments[0]].SetRate((float)arguments[1]);
                     break;
                 case Hash.GET_RANDOM_INT_IN_RANGE:
                     result = random.Next((int)arguments[0], (int)arguments[1]);
@@ -73,13 +73,10 @@ namespace GTA.Native
                 }
             }
 
-            internal float Rate
+            internal void SetRate(float value)
             {
-                set
-                {
-                    phase = Phase;
-                    rate = value;
-                }
+                phase = Phase;
+                rate = value;
             }
         }
     }
