@@ -75,10 +75,11 @@ public class HeistTests : IDisposable
 
     static Prop[] Props(string model) => World.Entities.OfType<Prop>().Where(prop => prop.Model == new Model(model)).ToArray();
 
-    // The heist played up to the end of each job, as the player would.
+    // The heist played up to the end of each job, as the player would; a second time in the same game.
     void BlowTheDoor()
     {
-        Start(Settings);
+        if (script == null)
+            Start(Settings);
         Key(Keys.K);
         GoTo(DoorMarker);
         Press(GTA.Control.Context);
@@ -160,7 +161,9 @@ public class HeistTests : IDisposable
         Ped[] hostages = LivingPeds;
         Assert.Equal(2, hostages.Length);
         GoTo(HostagesMarker);
+        Assert.Equal(2, World.LoopedParticleEffects);
         Press(GTA.Control.Context);
+        Assert.Equal(0, World.LoopedParticleEffects);
         Assert.Contains("subtitle: Show me where the fuck is the Armenian boss !", screen.ToString());
         Assert.Contains("subtitle: ~r~Goon : ~w~Ok please just dont kill me ! , He's located at ~Y~Elysian Island", screen.ToString());
         Kill(hostages[0]);
@@ -236,5 +239,12 @@ public class HeistTests : IDisposable
         Assert.Equal(1234, Game.Player.Money);
         Frames(100);
         Assert.Equal(1234, Game.Player.Money);
+
+        screen.GetStringBuilder().Clear();
+        KillTheHostages();
+        GoTo(Hideout);
+        GoTo(ContainerMarker);
+        Frames(1);
+        Assert.DoesNotContain("open the Container", screen.ToString());
     }
 }

@@ -28,6 +28,8 @@ namespace Test
         Ped p2p1;
         Ped p2p2;
         int p2pedsRG;
+        int smokeFx1;
+        int smokeFx2;
 
         int armRSG;
 
@@ -294,8 +296,11 @@ namespace Test
                         break;
                     case 61:
                         
-                        Function.Call(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", p2p1.Position.X, p2p1.Position.Y, p2p1.Position.Z, 0.0f, 0.0f, 0.0f, 10.0f, 0, 0, 0, 0);
-                        Function.Call(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", p2p1.Position.X, p2p1.Position.Y, p2p1.Position.Z, 0.0f, 0.0f, 0.0f, 1065353216, 0, 0, 0, 0);
+                        if (smokeFx1 == 0)
+                        {
+                            smokeFx1 = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", p2p1.Position.X, p2p1.Position.Y, p2p1.Position.Z, 0.0f, 0.0f, 0.0f, 10.0f, 0, 0, 0, 0);
+                            smokeFx2 = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", p2p1.Position.X, p2p1.Position.Y, p2p1.Position.Z, 0.0f, 0.0f, 0.0f, 1065353216, 0, 0, 0, 0);
+                        }
                         World.DrawMarker(MarkerType.VerticalCylinder, new Vector3(243.5125f, 364.8509f, 104.7382f), new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), new Vector3(1.5f, 1.5f, 0.5f), System.Drawing.Color.Yellow);
                         if (plrChar.Position.DistanceTo(new Vector3(243.5125f, 364.8509f, 104.7382f)) < 1.5f)
                         {
@@ -306,6 +311,9 @@ namespace Test
                                 GTA.Script.Wait(3000);
                                 UI.ShowSubtitle("~r~Goon : ~w~Ok please just dont kill me ! , He's located at ~Y~Elysian Island", 4000);
                                 GTA.Script.Wait(4000);
+                                Function.Call(Hash.STOP_PARTICLE_FX_LOOPED, smokeFx1, 0);
+                                Function.Call(Hash.STOP_PARTICLE_FX_LOOPED, smokeFx2, 0);
+                                smokeFx1 = 0;
                                 missionindex = 65;
                             }
                         }
@@ -331,6 +339,8 @@ namespace Test
                                     armenianBlip.Sprite = (BlipSprite)310;
                                 armenianBlip.Name = "Armenian Location";
                                 armenianBlip.Color = BlipColor.Red;
+                                armVL.Clear();
+                                armList.Clear();
 
                                 Vehicle armVehicle1 = World.CreateVehicle((Model)(GTA.Native.VehicleHash)2536587772, new Vector3(-215.838f, -2634.723f, 6.002907f), 90.25489f);
                                 if (armVehicle1 != null)

@@ -9,6 +9,8 @@ namespace GTA.Native
         const ulong NotificationPicture = 0x5CBF7BADE20DB93E;
         static readonly System.Random random = new System.Random();
         internal static readonly List<Scene> scenes = new List<Scene>();
+        internal static readonly HashSet<int> particleEffects = new HashSet<int>();
+        static int particleEffectCount;
         static int soundCount;
         static string textComponent;
         static string notificationSender;
@@ -36,6 +38,13 @@ namespace GTA.Native
                     break;
                 case Hash.GET_RANDOM_INT_IN_RANGE:
                     result = random.Next((int)arguments[0], (int)arguments[1]);
+                    break;
+                case Hash.START_PARTICLE_FX_LOOPED_AT_COORD:
+                    particleEffects.Add(++particleEffectCount);
+                    result = particleEffectCount;
+                    break;
+                case Hash.STOP_PARTICLE_FX_LOOPED:
+                    particleEffects.Remove((int)arguments[0]);
                     break;
                 case Hash.GET_SOUND_ID:
                     result = ++soundCount;
@@ -98,6 +107,7 @@ namespace GTA.Native
         REQUEST_STREAMED_TEXTURE_DICT,
         SET_SYNCHRONIZED_SCENE_RATE,
         START_PARTICLE_FX_LOOPED_AT_COORD,
+        STOP_PARTICLE_FX_LOOPED,
         STOP_SOUND,
         TASK_PLAY_ANIM,
         TASK_SYNCHRONIZED_SCENE,

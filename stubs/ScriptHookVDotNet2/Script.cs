@@ -97,6 +97,7 @@ namespace GTA
         {
             World.Clear();
             Function.scenes.Clear();
+            Function.particleEffects.Clear();
             UI.lastShown.Clear();
             pressed.Clear();
             justPressed.Clear();

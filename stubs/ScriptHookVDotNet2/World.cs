@@ -23,6 +23,7 @@ namespace GTA
         // The game's and the player's side: what the world holds.
         public static IReadOnlyList<Entity> Entities => entities;
         public static IReadOnlyList<Blip> Blips => blips;
+        public static int LoopedParticleEffects => Function.particleEffects.Count;
 
         public static Relationship? GetRelationshipBetweenGroups(int group1, int group2)
         {
