@@ -71,8 +71,8 @@ namespace Test
         public Main()
         {
             SettingsData = ScriptSettings.Load("scripts//armenianheist.ini");
-            keybind = SettingsData.GetValue("settings", "Key", Keys.J); ;
-            MoneyAmount = SettingsData.GetValue("settings", "MoneyAmount", 40000); ;
+            keybind = SettingsData.GetValue("settings", "Key", Keys.J);
+            MoneyAmount = SettingsData.GetValue("settings", "MoneyAmount", 40000);
             Tick += onTick;
             KeyDown += onKeyDown;
         }
@@ -83,14 +83,13 @@ namespace Test
                 if (rsgActive == true)
                 {
                     World.SetRelationshipBetweenGroups(Relationship.Hate, plrChar.RelationshipGroup, armRSG);
-                    World.SetRelationshipBetweenGroups(Relationship.Hate, plrChar.RelationshipGroup, armRSG.GetHashCode());
                 }
                 if (DoorLock == true)
                 {
                     switch (doorIndex)
                     {
                         case 0:
-                            nerabyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f); ;
+                            nerabyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f);
                             for (int i = 0; i < nerabyProps.Length; i++)
                             {
                                 if (nerabyProps[i].Model == doorModel)
@@ -102,7 +101,7 @@ namespace Test
                             }
                             break;
                         case 10:
-                            nerabyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f); ;
+                            nerabyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f);
                             for (int i = 0; i < nerabyProps.Length; i++)
                             {
                                 if (nerabyProps[i].Model == doorModel)
@@ -286,7 +285,7 @@ namespace Test
                                 p2p2.CurrentBlip.Color = BlipColor.Red;
                             }
                         }
-                        p2pedsRG = World.AddRelationshipGroup("p2pedsRG").GetHashCode();
+                        p2pedsRG = World.AddRelationshipGroup("p2pedsRG");
                         p2p1.RelationshipGroup = plrChar.RelationshipGroup;
                         p2p2.RelationshipGroup = plrChar.RelationshipGroup;
                         World.SetRelationshipBetweenGroups(Relationship.Like, plrChar.RelationshipGroup, p2pedsRG);
@@ -321,7 +320,7 @@ namespace Test
                     case 65:
                         p2p1.RelationshipGroup = p2pedsRG;
                         p2p2.RelationshipGroup = p2pedsRG;
-                        World.SetRelationshipBetweenGroups(Relationship.Hate, plrChar.RelationshipGroup, p2pedsRG.GetHashCode());
+                        World.SetRelationshipBetweenGroups(Relationship.Hate, plrChar.RelationshipGroup, p2pedsRG);
                         UI.ShowSubtitle("~r~Kill Them");
                         if (p2p1.IsDead == true && p2p2.IsDead == true)
                         {
@@ -342,22 +341,22 @@ namespace Test
                                 armVL.Clear();
                                 armList.Clear();
 
-                                Vehicle armVehicle1 = World.CreateVehicle((Model)(GTA.Native.VehicleHash)2536587772, new Vector3(-215.838f, -2634.723f, 6.002907f), 90.25489f);
+                                Vehicle armVehicle1 = World.CreateVehicle((GTA.Native.VehicleHash)2536587772, new Vector3(-215.838f, -2634.723f, 6.002907f), 90.25489f);
                                 if (armVehicle1 != null)
                                 {
                                     armVL.Add(armVehicle1);
                                 }
-                                Vehicle armVehicle2 = World.CreateVehicle((Model)(GTA.Native.VehicleHash)3900892662, new Vector3(-224.8155f, -2634.714f, 6.001937f), 89.83634f);
+                                Vehicle armVehicle2 = World.CreateVehicle((GTA.Native.VehicleHash)3900892662, new Vector3(-224.8155f, -2634.714f, 6.001937f), 89.83634f);
                                 if (armVehicle2 != null)
                                 {
                                     armVL.Add(armVehicle2);
                                 }
-                                Vehicle armVehicle3 = World.CreateVehicle((Model)(GTA.Native.VehicleHash)2536587772, new Vector3(-235.4065f, -2634.615f, 6.002736f), 91.10992f);
+                                Vehicle armVehicle3 = World.CreateVehicle((GTA.Native.VehicleHash)2536587772, new Vector3(-235.4065f, -2634.615f, 6.002736f), 91.10992f);
                                 if (armVehicle3 != null)
                                 {
                                     armVL.Add(armVehicle3);
                                 }
-                                Vehicle armVehicle4 = World.CreateVehicle((Model)(GTA.Native.VehicleHash)788747387, new Vector3(-198.7556f, -2641.875f, 6.02507f), 8.393829f);
+                                Vehicle armVehicle4 = World.CreateVehicle((GTA.Native.VehicleHash)788747387, new Vector3(-198.7556f, -2641.875f, 6.02507f), 8.393829f);
                                 if (armVehicle4 != null)
                                 {
                                     armVL.Add(armVehicle4);
@@ -456,7 +455,7 @@ namespace Test
                             foreach (GTA.Ped arP in armList)
                             {
                                 rsgActive = true;
-                                armRSG = World.AddRelationshipGroup("armRSG").GetHashCode();
+                                armRSG = World.AddRelationshipGroup("armRSG");
                                 arP.RelationshipGroup = armRSG;
                                 arP.AddBlip();
                                 if (arP.CurrentBlip.Exists())
@@ -654,7 +653,7 @@ namespace Test
 
                             while (!carryBoxModel.IsLoaded)
                                 GTA.Script.Wait(50);
-                            carryboxProp = World.CreateProp(carryBoxModel, new Vector3(caseProp.Position.X, caseProp.Position.Y, caseProp.Position.Z), false, false);
+                            carryboxProp = World.CreateProp(carryBoxModel, caseProp.Position, false, false);
                             carryboxProp.Heading = -179.1074f;
                             carryboxProp.FreezePosition = true;
                             
