@@ -48,7 +48,7 @@ namespace Test
         Camera bombCamera;
         Vector3 bombPos;
         Model bombModel;
-        Prop[] nerabyProps;
+        Prop[] nearbyProps;
         float bombposX;
         float bombposY;
         float bombposZ;
@@ -89,24 +89,24 @@ namespace Test
                     switch (doorIndex)
                     {
                         case 0:
-                            nerabyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f);
-                            for (int i = 0; i < nerabyProps.Length; i++)
+                            nearbyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f);
+                            for (int i = 0; i < nearbyProps.Length; i++)
                             {
-                                if (nerabyProps[i].Model == doorModel)
+                                if (nearbyProps[i].Model == doorModel)
                                 {
-                                    nerabyProps[i].Position = new Vector3(241.3621f, 361.0471f, 105.8883f);
-                                    nerabyProps[i].Heading = 159.9f;
-                                    nerabyProps[i].FreezePosition = true;
+                                    nearbyProps[i].Position = new Vector3(241.3621f, 361.0471f, 105.8883f);
+                                    nearbyProps[i].Heading = 159.9f;
+                                    nearbyProps[i].FreezePosition = true;
                                 }
                             }
                             break;
                         case 10:
-                            nerabyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f);
-                            for (int i = 0; i < nerabyProps.Length; i++)
+                            nearbyProps = World.GetNearbyProps(new Vector3(241.7905f, 360.1667f, 105.6186f), 3f);
+                            for (int i = 0; i < nearbyProps.Length; i++)
                             {
-                                if (nerabyProps[i].Model == doorModel)
+                                if (nearbyProps[i].Model == doorModel)
                                 {
-                                    nerabyProps[i].FreezePosition = false;
+                                    nearbyProps[i].FreezePosition = false;
                                 }
                             }
                             break;
