@@ -11,8 +11,8 @@ namespace Test
     public class Main : Script
     {
         Prop container2Prop;
-        Prop blockProp;
         Prop lockProp;
+        Prop grinderProp;
         int SceneID2;
         Model duffleBag2Model;
         Prop duffleBag2Prop;
@@ -531,7 +531,16 @@ namespace Test
                             duffleBag2Prop = World.CreateProp(duffleBag2Model, plrChar.Position, false, false);
                         }
 
-                        Model lockModel = new Model("tr_prop_tr_grinder_01a");
+                        Model grinderModel = new Model("tr_prop_tr_grinder_01a");
+                        grinderModel.Request(10000);
+                        if (grinderModel.IsValid && grinderModel.IsInCdImage)
+                        {
+
+                            while (!grinderModel.IsLoaded)
+                                GTA.Script.Wait(50);
+                            grinderProp = World.CreateProp(grinderModel, plrChar.Position, false, false);
+                        }
+                        Model lockModel = new Model("tr_prop_tr_lock_01a");
                         lockModel.Request(10000);
                         if (lockModel.IsValid && lockModel.IsInCdImage)
                         {
@@ -540,22 +549,13 @@ namespace Test
                                 GTA.Script.Wait(50);
                             lockProp = World.CreateProp(lockModel, plrChar.Position, false, false);
                         }
-                        Model blockModel = new Model("tr_prop_tr_lock_01a");
-                        blockModel.Request(10000);
-                        if (blockModel.IsValid && blockModel.IsInCdImage)
-                        {
-
-                            while (!blockModel.IsLoaded)
-                                GTA.Script.Wait(50);
-                            blockProp = World.CreateProp(blockModel, plrChar.Position, false, false);
-                        }
                         Function.Call(Hash.REQUEST_ANIM_DICT, "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@");
                         SceneID2 = Function.Call<int>(Hash.CREATE_SYNCHRONIZED_SCENE, containerProp.Position.X, containerProp.Position.Y, containerProp.Position.Z, containerProp.Rotation.X, containerProp.Rotation.Y, containerProp.Rotation.Z, 2);
                         Function.Call(Hash.TASK_SYNCHRONIZED_SCENE, plrChar, SceneID2, "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@", "action", 1f, -1f, 3341, 16, 1148846080, 0);
                         Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, duffleBag2Prop, SceneID2, "action_bag", "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@", 1f, -1f, 0, 1148846080);
                         Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, containerProp, SceneID2, "action_container", "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@", 1f, -1f, 0, 1148846080);
-                        Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, blockProp, SceneID2, "action_lock", "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@", 1f, -1f, 0, 1148846080);
-                        Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, lockProp, SceneID2, "action_angle_grinder", "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@", 1f, -1f, 0, 1148846080);
+                        Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, lockProp, SceneID2, "action_lock", "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@", 1f, -1f, 0, 1148846080);
+                        Function.Call(Hash.PLAY_SYNCHRONIZED_ENTITY_ANIM, grinderProp, SceneID2, "action_angle_grinder", "anim@scripted@player@mission@tunf_train_ig1_container_p1@male@", 1f, -1f, 0, 1148846080);
                         missionindex = 81;
                         break;
                     case 81:
@@ -599,13 +599,13 @@ namespace Test
                                {
                                         duffleBag2Prop.Delete();
                                }
+                                    if (grinderProp.Exists() && grinderProp != null)
+                                    {
+                                        grinderProp.Delete();
+                                    }
                                     if (lockProp.Exists() && lockProp != null)
                                     {
                                         lockProp.Delete();
-                                    }
-                                    if (blockProp.Exists() && blockProp != null)
-                                    {
-                                        blockProp.Delete();
                                     }
                                foreach (Vehicle arVeh in armVL)
                                {
