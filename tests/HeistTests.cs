@@ -13,7 +13,7 @@ public class HeistTests : IDisposable
     const string Settings = "[settings]\nKey=K\nMoneyAmount=1234\n";
     static readonly Vector3 DoorMarker = new Vector3(241.7905f, 360.1667f, 104.6186f);
     static readonly Vector3 CoverMarker = new Vector3(251.6204f, 358.1052f, 104.7364f);
-    static readonly Vector3 HostagesMarker = new Vector3(243.5125f, 364.8509f, 104.7382f);
+    static readonly Vector3 StoreGoonsMarker = new Vector3(243.5125f, 364.8509f, 104.7382f);
     static readonly Vector3 Hideout = new Vector3(-226.094f, -2647.082f, 6.000292f);
     static readonly Vector3 ContainerMarker = new Vector3(-229.6122f, -2657.648f, 5.000294f);
     static readonly Vector3 CaseMarker = new Vector3(-229.4932f, -2662.951f, 5.198705f);
@@ -75,7 +75,7 @@ public class HeistTests : IDisposable
 
     static Prop[] Props(string model) => World.Entities.OfType<Prop>().Where(prop => prop.Model == new Model(model)).ToArray();
 
-    // The heist played up to the end of each job, as the player would; a second time in the same game.
+    // The heist played up to the end of each part, as the player would; a second time in the same game.
     void BlowTheDoor()
     {
         if (script == null)
@@ -89,10 +89,10 @@ public class HeistTests : IDisposable
         Frames(3);
     }
 
-    void KillTheHostages()
+    void KillTheStoreGoons()
     {
         BlowTheDoor();
-        GoTo(HostagesMarker);
+        GoTo(StoreGoonsMarker);
         Press(GTA.Control.Context);
         Kill(LivingPeds);
     }
@@ -155,23 +155,23 @@ public class HeistTests : IDisposable
     }
 
     [Fact]
-    public void The_hostages_talk_then_die_and_the_gang_stands_at_Elysian_Island()
+    public void The_store_goons_talk_then_die_and_the_gang_stands_at_Elysian_Island()
     {
         BlowTheDoor();
-        Ped[] hostages = LivingPeds;
-        Assert.Equal(2, hostages.Length);
-        GoTo(HostagesMarker);
+        Ped[] storeGoons = LivingPeds;
+        Assert.Equal(2, storeGoons.Length);
+        GoTo(StoreGoonsMarker);
         Assert.Equal(2, World.LoopedParticleEffects);
         Press(GTA.Control.Context);
         Assert.Equal(0, World.LoopedParticleEffects);
         Assert.Contains("subtitle: Show me where the fuck is the Armenian boss !", screen.ToString());
         Assert.Contains("subtitle: ~r~Goon : ~w~Ok please just dont kill me ! , He's located at ~Y~Elysian Island", screen.ToString());
-        Kill(hostages[0]);
-        Assert.True(hostages[0].CurrentBlip.Exists());
+        Kill(storeGoons[0]);
+        Assert.True(storeGoons[0].CurrentBlip.Exists());
         Assert.Empty(World.Entities.OfType<Vehicle>());
 
-        Kill(hostages[1]);
-        Assert.All(hostages, hostage => Assert.False(hostage.CurrentBlip.Exists()));
+        Kill(storeGoons[1]);
+        Assert.All(storeGoons, storeGoon => Assert.False(storeGoon.CurrentBlip.Exists()));
         Blip blip = Assert.Single(World.Blips);
         Assert.Equal("Armenian Location", blip.Name);
         Assert.True(blip.ShowRoute);
@@ -183,7 +183,7 @@ public class HeistTests : IDisposable
     [Fact]
     public void The_goons_turn_hostile_at_the_hideout_and_all_eight_must_die()
     {
-        KillTheHostages();
+        KillTheStoreGoons();
         Ped[] goons = LivingPeds;
         GoTo(new Vector3(Hideout.X, Hideout.Y + 70f, Hideout.Z));
         Assert.All(goons, goon => Assert.Null(goon.CurrentBlip));
@@ -211,7 +211,7 @@ public class HeistTests : IDisposable
     [Fact]
     public void The_container_opens_and_the_statue_is_paid_for()
     {
-        KillTheHostages();
+        KillTheStoreGoons();
         GoTo(Hideout);
         Kill(LivingPeds);
         GoTo(ContainerMarker);
@@ -241,7 +241,7 @@ public class HeistTests : IDisposable
         Assert.Equal(1234, Game.Player.Money);
 
         screen.GetStringBuilder().Clear();
-        KillTheHostages();
+        KillTheStoreGoons();
         GoTo(Hideout);
         GoTo(ContainerMarker);
         Frames(1);

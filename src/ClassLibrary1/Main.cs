@@ -25,9 +25,9 @@ namespace Test
 
         Ped plrChar = Game.Player.Character;
 
-        Ped p2p1;
-        Ped p2p2;
-        int p2pedsRG;
+        Ped storeGoon1;
+        Ped storeGoon2;
+        int storeGoonsRG;
         int smokeFx1;
         int smokeFx2;
 
@@ -265,40 +265,40 @@ namespace Test
                         break;
                     case 60:
                         Function.Call(Hash.REQUEST_ANIM_DICT, "anim@heists@fleeca_bank@hostages@ped_d@");
-                        p2p1 = World.CreatePed((GTA.Native.PedHash)4058522530, new Vector3(244.4585f, 371.3602f, 105.7382f), 173.4788f);
-                        if (p2p1 != null)
+                        storeGoon1 = World.CreatePed((GTA.Native.PedHash)4058522530, new Vector3(244.4585f, 371.3602f, 105.7382f), 173.4788f);
+                        if (storeGoon1 != null)
                         {
-                            p2p1.AddBlip();
-                            if (p2p1.Exists())
+                            storeGoon1.AddBlip();
+                            if (storeGoon1.Exists())
                             {
-                                p2p1.CurrentBlip.Sprite = (BlipSprite)270;
-                                p2p1.CurrentBlip.Color = BlipColor.Red;
+                                storeGoon1.CurrentBlip.Sprite = (BlipSprite)270;
+                                storeGoon1.CurrentBlip.Color = BlipColor.Red;
                             }
                         }
-                        p2p2 = World.CreatePed((GTA.Native.PedHash)3882958867, new Vector3(246.2116f, 370.3262f, 105.7382f), 150.8248f);
-                        if (p2p2 != null)
+                        storeGoon2 = World.CreatePed((GTA.Native.PedHash)3882958867, new Vector3(246.2116f, 370.3262f, 105.7382f), 150.8248f);
+                        if (storeGoon2 != null)
                         {
-                            p2p2.AddBlip();
-                            if (p2p2.Exists())
+                            storeGoon2.AddBlip();
+                            if (storeGoon2.Exists())
                             {
-                                p2p2.CurrentBlip.Sprite = (BlipSprite)270;
-                                p2p2.CurrentBlip.Color = BlipColor.Red;
+                                storeGoon2.CurrentBlip.Sprite = (BlipSprite)270;
+                                storeGoon2.CurrentBlip.Color = BlipColor.Red;
                             }
                         }
-                        p2pedsRG = World.AddRelationshipGroup("p2pedsRG");
-                        p2p1.RelationshipGroup = plrChar.RelationshipGroup;
-                        p2p2.RelationshipGroup = plrChar.RelationshipGroup;
-                        World.SetRelationshipBetweenGroups(Relationship.Like, plrChar.RelationshipGroup, p2pedsRG);
-                        Function.Call(Hash.TASK_PLAY_ANIM, p2p1, "anim@heists@fleeca_bank@hostages@ped_d@", "flinch_loop", 8f, 0.0f, -1, 1, 1f, 0, 0, 0);
-                        Function.Call(Hash.TASK_PLAY_ANIM, p2p2, "anim@heists@fleeca_bank@hostages@ped_d@", "idle", 8f, 0.0f, -1, 1, 1f, 0, 0, 0);
+                        storeGoonsRG = World.AddRelationshipGroup("p2pedsRG");
+                        storeGoon1.RelationshipGroup = plrChar.RelationshipGroup;
+                        storeGoon2.RelationshipGroup = plrChar.RelationshipGroup;
+                        World.SetRelationshipBetweenGroups(Relationship.Like, plrChar.RelationshipGroup, storeGoonsRG);
+                        Function.Call(Hash.TASK_PLAY_ANIM, storeGoon1, "anim@heists@fleeca_bank@hostages@ped_d@", "flinch_loop", 8f, 0.0f, -1, 1, 1f, 0, 0, 0);
+                        Function.Call(Hash.TASK_PLAY_ANIM, storeGoon2, "anim@heists@fleeca_bank@hostages@ped_d@", "idle", 8f, 0.0f, -1, 1, 1f, 0, 0, 0);
                         missionindex = 61;
                         break;
                     case 61:
                         
                         if (smokeFx1 == 0)
                         {
-                            smokeFx1 = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", p2p1.Position.X, p2p1.Position.Y, p2p1.Position.Z, 0.0f, 0.0f, 0.0f, 10.0f, 0, 0, 0, 0);
-                            smokeFx2 = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", p2p1.Position.X, p2p1.Position.Y, p2p1.Position.Z, 0.0f, 0.0f, 0.0f, 1065353216, 0, 0, 0, 0);
+                            smokeFx1 = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", storeGoon1.Position.X, storeGoon1.Position.Y, storeGoon1.Position.Z, 0.0f, 0.0f, 0.0f, 10.0f, 0, 0, 0, 0);
+                            smokeFx2 = Function.Call<int>(Hash.START_PARTICLE_FX_LOOPED_AT_COORD, "exp_grd_grenade_smoke", storeGoon1.Position.X, storeGoon1.Position.Y, storeGoon1.Position.Z, 0.0f, 0.0f, 0.0f, 1065353216, 0, 0, 0, 0);
                         }
                         World.DrawMarker(MarkerType.VerticalCylinder, new Vector3(243.5125f, 364.8509f, 104.7382f), new Vector3(0.0f, 0.0f, 0.0f), new Vector3(0.0f, 0.0f, 0.0f), new Vector3(1.5f, 1.5f, 0.5f), System.Drawing.Color.Yellow);
                         if (plrChar.Position.DistanceTo(new Vector3(243.5125f, 364.8509f, 104.7382f)) < 1.5f)
@@ -318,16 +318,16 @@ namespace Test
                         }
                         break;
                     case 65:
-                        p2p1.RelationshipGroup = p2pedsRG;
-                        p2p2.RelationshipGroup = p2pedsRG;
-                        World.SetRelationshipBetweenGroups(Relationship.Hate, plrChar.RelationshipGroup, p2pedsRG);
+                        storeGoon1.RelationshipGroup = storeGoonsRG;
+                        storeGoon2.RelationshipGroup = storeGoonsRG;
+                        World.SetRelationshipBetweenGroups(Relationship.Hate, plrChar.RelationshipGroup, storeGoonsRG);
                         UI.ShowSubtitle("~r~Kill Them");
-                        if (p2p1.IsDead == true && p2p2.IsDead == true)
+                        if (storeGoon1.IsDead == true && storeGoon2.IsDead == true)
                         {
-                            if (p2p1.CurrentBlip.Exists() && p2p2.CurrentBlip.Exists())
+                            if (storeGoon1.CurrentBlip.Exists() && storeGoon2.CurrentBlip.Exists())
                             {
-                                p2p1.CurrentBlip.Remove();
-                                p2p2.CurrentBlip.Remove();
+                                storeGoon1.CurrentBlip.Remove();
+                                storeGoon2.CurrentBlip.Remove();
                             }
                             armenianBlip = World.CreateBlip(armenianLocation);
                             if (armenianBlip.Exists() && armenianBlip != null)
